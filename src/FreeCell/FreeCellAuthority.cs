@@ -714,9 +714,9 @@ namespace Torrarex.Solitaire.FreeCell
                 }
 
                 // Track the lowest top card over all foundations
-                if (srcPile.Top.Value < target_rank)
+                if (srcPile.Top.Value + 1 < target_rank)
                 {
-                    target_rank = srcPile.Top.Value;
+                    target_rank = srcPile.Top.Value + 1;
                 }
             }
 
