@@ -51,6 +51,14 @@ namespace FreeCell.Tests
             game.CardSupply.RunAction(action);
         }
 
+        // In game 1 the ace of clubs lies under 2C and 3D, the ace of spades under it.
+        public static void PlayAceOfClubs(this FreeCellAuthority game)
+        {
+            game.Play("MOVE Tableau5 Free0 1");
+            game.Play("MOVE Tableau5 Free1 1");
+            game.Play("MOVE Tableau5 Foundation0 1");
+        }
+
         public static FreeCellAuthority Classic(string seed)
         {
             FreeCellAuthority game = new FreeCellAuthority();

@@ -22,14 +22,6 @@ namespace FreeCell.Tests
             return daily;
         }
 
-        // In game 1 the ace of clubs lies under 2C and 3D, the ace of spades under it.
-        private static void PlayAceOfClubs(FreeCellAuthority game)
-        {
-            game.Play("MOVE Tableau5 Free0 1");
-            game.Play("MOVE Tableau5 Free1 1");
-            game.Play("MOVE Tableau5 Foundation0 1");
-        }
-
         private static string Sequences(FreeCellAuthority game, params string[] cards)
         {
             return string.Join(" ", cards.Select(c => game.CardSupply.GetCardList().Single(card => card.ToString() == c).Sequence));
@@ -67,7 +59,7 @@ namespace FreeCell.Tests
             Assert.Equal("CHALLENGE " + Sequences(daily, "AC"), daily.GetHint().ToString());
 
             Assert.False(daily.IsGameWon());
-            PlayAceOfClubs(daily);
+            daily.PlayAceOfClubs();
             Assert.True(daily.IsGameWon());
             Assert.Equal(1, daily.NumberPlayed);
 
@@ -81,7 +73,7 @@ namespace FreeCell.Tests
             PlayValuesDailyFreeCellAuthority daily = DealGameOne(new PlayValuesDailyFreeCellAuthority(Params("NUMBERTOPLAY", "2", "VALUETOPLAY", "Ace")));
             Assert.Equal("CHALLENGE " + Sequences(daily, "AH", "AS", "AC", "AD"), daily.GetHint().ToString());
 
-            PlayAceOfClubs(daily);
+            daily.PlayAceOfClubs();
             Assert.Equal(1, daily.NumberPlayed);
             Assert.False(daily.IsGameWon());
 

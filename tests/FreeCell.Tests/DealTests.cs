@@ -56,9 +56,7 @@ namespace FreeCell.Tests
         public void DealDataReplaysThePosition()
         {
             FreeCellAuthority game = Board.Classic("$1");
-            game.Play("MOVE Tableau5 Free0 1");
-            game.Play("MOVE Tableau5 Free1 1");
-            game.Play("MOVE Tableau5 Foundation0 1");
+            game.PlayAceOfClubs();
             string[] piles = new[] { "Free0", "Free1", "Foundation0" }.Concat(Enumerable.Range(0, 8).Select(i => "Tableau" + i)).ToArray();
             string[] before = piles.Select(game.Cards).ToArray();
 
