@@ -37,7 +37,7 @@ namespace Torrarex.Solitaire.FreeCell
             get { return 0; }
         }
 
-        protected string DealScript = "BEGIN MOVE Root Stock 52 MOVE Stock Tableau0 1 MOVE Stock Tableau1 1 MOVE Stock Tableau2 1 MOVE Stock Tableau3 1 MOVE Stock Tableau4 1 MOVE Stock Tableau5 1 MOVE Stock Tableau6 1 MOVE Stock Tableau7 1 MOVE Stock Tableau7 1 MOVE Stock Tableau6 1 MOVE Stock Tableau5 1 MOVE Stock Tableau4 1 MOVE Stock Tableau3 1 MOVE Stock Tableau2 1 MOVE Stock Tableau1 1 MOVE Stock Tableau0 1 MOVE Stock Tableau0 1 MOVE Stock Tableau1 1 MOVE Stock Tableau2 1 MOVE Stock Tableau3 1 MOVE Stock Tableau4 1 MOVE Stock Tableau5 1 MOVE Stock Tableau6 1 MOVE Stock Tableau7 1 MOVE Stock Tableau7 1 MOVE Stock Tableau6 1 MOVE Stock Tableau5 1 MOVE Stock Tableau4 1 MOVE Stock Tableau3 1 MOVE Stock Tableau2 1 MOVE Stock Tableau1 1 MOVE Stock Tableau0 1 MOVE Stock Tableau0 1 MOVE Stock Tableau1 1 MOVE Stock Tableau2 1 MOVE Stock Tableau3 1 MOVE Stock Tableau4 1 MOVE Stock Tableau5 1 MOVE Stock Tableau6 1 MOVE Stock Tableau7 1 MOVE Stock Tableau7 1 MOVE Stock Tableau6 1 MOVE Stock Tableau5 1 MOVE Stock Tableau4 1 MOVE Stock Tableau3 1 MOVE Stock Tableau2 1 MOVE Stock Tableau1 1 MOVE Stock Tableau0 1 MOVE Stock Tableau0 1 MOVE Stock Tableau1 1 MOVE Stock Tableau2 1 MOVE Stock Tableau3 1 END";
+        protected string DealScript = DefaultDealScript;
 
         public FreeCellAuthority()
         {
@@ -459,7 +459,7 @@ namespace Torrarex.Solitaire.FreeCell
                 return false;
             }
 
-            CardOp op = (CardOp)action.Ops[0];
+            CardOp op = action.Ops[0];
 
             if (action.Ops.Count == 1 && op.Opcode == CardOp.Op.Undo)
                 return true; // undo can be dragged
@@ -1271,10 +1271,9 @@ namespace Torrarex.Solitaire.FreeCell
 
             if (targetPile != null && !targetPile.Empty)
             {
-                var cdlist = targetPile.GetCards();
-                foreach (var ocard in cdlist)
+                foreach (Card card in targetPile.GetCards())
                 {
-                    deck[currentIndex++] = (uint)ocard.Sequence;
+                    deck[currentIndex++] = (uint)card.Sequence;
                 }
 
                 script = "MOVE Root " + pileName + " " + targetPile.Count + " " + script;
