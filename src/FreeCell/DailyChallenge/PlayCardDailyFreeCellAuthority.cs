@@ -82,8 +82,6 @@ namespace Torrarex.Solitaire.FreeCell
         {
             List<CardOp> ops = new List<CardOp>();
 
-            var p = CardSupply.GetPile("Foundation");
-
             Pile tempPile;
 
             List<String> hintData = new List<string>();
@@ -150,8 +148,7 @@ namespace Torrarex.Solitaire.FreeCell
 
 		String GetCardValue(String card)
 		{
-			Int32 CardVal;
-			if(Int32.TryParse(card.Substring(0,2),out CardVal))
+			if(Int32.TryParse(card.Substring(0,2),out _))
 			{
 				return "T"+card[card.Length-1];
 			}

@@ -42,7 +42,7 @@ namespace Torrarex.Solitaire.FreeCell
                 {
                     Pile p = CardSupply.GetPile(String.Format("Foundation{0}",i));
                     
-                    if(!p.Empty && ((Int32)p.Top.Value >= (Int32)ValueToPlay)) 
+                    if(!p.Empty && (p.Top.Value >= ValueToPlay)) 
                     {
                         ret++;
                     }
@@ -109,8 +109,6 @@ namespace Torrarex.Solitaire.FreeCell
         public override CardOp GetHint(Boolean cycle = false)
         {
             List<CardOp> ops = new List<CardOp>();
-
-            var p = CardSupply.GetPile("Foundation");
 
             Pile tempPile;
 
