@@ -27,13 +27,13 @@ namespace Torrarex.Solitaire.FreeCell
             List<KeyValuePair<CardValue, CardSuit>> freeCards = new List<KeyValuePair<CardValue, CardSuit>>(52);
             FreecellRandom r = new FreecellRandom(seed);
 
-            foreach (var v in Enum.GetValues(typeof(CardValue)))
+            foreach (CardValue v in Enum.GetValues(typeof(CardValue)))
             {
-                foreach (var s in Enum.GetValues(typeof(CardSuit)))
+                foreach (CardSuit s in Enum.GetValues(typeof(CardSuit)))
                 {
-                    if ((CardSuit)s != CardSuit.Blank && (CardValue)v != CardValue.Blank)
+                    if (s != CardSuit.Blank && v != CardValue.Blank)
                     {
-                        freeCards.Add(new KeyValuePair<CardValue, CardSuit>((CardValue)v, (CardSuit)s));
+                        freeCards.Add(new KeyValuePair<CardValue, CardSuit>(v, s));
                     }
                 }
             }
@@ -70,13 +70,13 @@ namespace Torrarex.Solitaire.FreeCell
             KeyValuePair<CardValue, CardSuit>[] deal = new KeyValuePair<CardValue, CardSuit>[52];
             List<KeyValuePair<CardValue, CardSuit>> freeCards = new List<KeyValuePair<CardValue, CardSuit>>(52);
 
-            foreach (var v in Enum.GetValues(typeof(CardValue)))
+            foreach (CardValue v in Enum.GetValues(typeof(CardValue)))
             {
-                foreach (var s in Enum.GetValues(typeof(CardSuit)))
+                foreach (CardSuit s in Enum.GetValues(typeof(CardSuit)))
                 {
-                    if ((CardSuit)s != CardSuit.Blank && (CardValue)v != CardValue.Blank)
+                    if (s != CardSuit.Blank && v != CardValue.Blank)
                     {
-                        freeCards.Add(new KeyValuePair<CardValue, CardSuit>((CardValue)v, (CardSuit)s));
+                        freeCards.Add(new KeyValuePair<CardValue, CardSuit>(v, s));
                     }
                 }
             }
